@@ -23,5 +23,6 @@ public class BoxAnima : MonoBehaviour
     int open = Animator.StringToHash("open");
     void Open()
     {
+        m_animator.SetTrigger(open);
     }
 }

@@ -7,6 +7,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Doozy.Engine.UI;
 using I2.Loc;
+using MergeAirCraft;
 
 /// <summary>
 /// Home screen controller; one instance per scene, published through Instance in Awake so other

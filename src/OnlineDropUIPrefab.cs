@@ -78,6 +78,6 @@ public class OnlineDropUIPrefab : MonoBehaviour
     {
         System.DateTime now = TimeValidator.Instance.GetRealTime();
         now = now.AddSeconds(60);
-        SaveData.OnLineGetDropTimeStamp = now.ToString();
+        SaveData.GetOnlineDropTimeStamp = now.ToString();
     }
 }

@@ -37,8 +37,8 @@ namespace MergeAirCraft
         }
         public void DropPackage(PackageType _type)
         {
-            // The hurry package grants a 60-second DoubleTimes buffer instead of boxes.
-            if (_type == PackageType.PackageHurry)
+            // The earnings package grants a 60-second DoubleTimes buffer instead of boxes.
+            if (_type == PackageType.IncreaseEarn)
             {
                 BufferManager.Instance.AddBuffer(BufferType.DoubleTimes, 0, new TimeSpan(0, 0, 60).TotalSeconds);
             }
