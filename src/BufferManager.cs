@@ -22,7 +22,7 @@ public class BufferInfo
 public class BufferManager : MonoBehaviour
 {
     public static BufferManager Instance;
-    static readonly Dictionary<BufferType, BufferInfo> buffers = new Dictionary<BufferType, BufferInfo>();
+    static Dictionary<BufferType, BufferInfo> buffers = new Dictionary<BufferType, BufferInfo>();
     public event Action OnBufferChange;
 
     private void Awake() { Instance = this; }

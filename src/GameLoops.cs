@@ -1,4 +1,3 @@
-using System;
 using MergeAirCraft;
 using UnityEngine;
 
@@ -39,11 +38,11 @@ public class GameLoops : MonoBehaviour
 
     private void OnDestroy()
     {
-        SaveData.ExitMergeSceneTimeStamp = DateTime.Now.ToString();
+        SaveData.ExitMergeSceneTimeStamp = TimeValidator.Instance.GetRealTime().ToString();
     }
 
     private void OnApplicationQuit()
     {
-        SaveData.lastTimeQuitGame = DateTime.Now.Ticks;
+        SaveData.lastTimeQuitGame = TimeValidator.Instance.GetRealTime().Ticks;
     }
 }

@@ -158,9 +158,6 @@ public class DropsTests : SceneTest
         Scenes.Run(0.5f);
         Assert.InRange(Player.Coins, 500, 505);
         Assert.Null(Popup("Tips"));
-        PlayerPrefs.DeleteAll();
-        PlayerPrefs.Save(); // SceneTest's fresh save reads this file back
-
     }
 
     [Fact]

@@ -8,7 +8,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-public class HomeTests : SceneTest, IDisposable
+public class HomeTests : SceneTest
 {
     static PlayerData Player => SaveData.PlayerData;
     static MainUI UI => MainUI.Instance;
@@ -18,18 +18,6 @@ public class HomeTests : SceneTest, IDisposable
     static UIPopup Popup(string name) => UIPopup.VisiblePopups.SingleOrDefault(p => p.PopupName == name);
     static string[] Popups => UIPopup.VisiblePopups.Select(p => p.PopupName).ToArray();
     static bool InGameScene => Tutorials.Instance.transform.parent.name == "GameScene";
-
-    // Restart reads the prefs file back and cannot renew the static readonly buffers: clear both.
-    public void Dispose()
-    {
-        if (BufferManager.Instance.HasBuffer(BufferType.Accelerate))
-        {
-            BufferManager.Instance.AddBuffer(BufferType.Accelerate, 0, 0.01);
-            EngineLoop.Step(0.02f);
-        }
-        PlayerPrefs.DeleteAll();
-        PlayerPrefs.Save();
-    }
 
     static void Load(int maxLevel, int playingLevel = 1, int level = 1, int type = 1)
     {
