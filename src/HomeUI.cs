@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Doozy.Engine.UI;
 using I2.Loc;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -23,7 +24,7 @@ public class AccelerateUI : MonoBehaviour
                 BufferManager.Instance.AddBuffer(BufferType.Accelerate, 0, Seconds);
             }
         }, null);
-        GetComponent<Doozy.Engine.UI.UIPopup>().Hide();
+        GetComponent<UIPopup>().Hide();
     }
 }
 

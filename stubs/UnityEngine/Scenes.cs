@@ -3,32 +3,33 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace UnityEngine.SceneManagement;
-
-public static class SceneManager
+namespace UnityEngine.SceneManagement
 {
-    internal static readonly Dictionary<string, Action> scenes = new();
-
-    public static void AddScene(string name, Action build) => scenes[name] = build;
-
-    // Queued to the end of the current Step, or done at once outside a Step.
-    public static void LoadScene(string name)
+    public static class SceneManager
     {
-        EngineLoop.nextScene = name;
-        if (!EngineLoop.inStep)
-        {
-            Load();
-        }
-    }
+        internal static readonly Dictionary<string, Action> scenes = new();
 
-    internal static void Load()
-    {
-        var build = scenes[EngineLoop.nextScene];
-        EngineLoop.nextScene = null;
-        foreach (var g in EngineLoop.all.Where(g => g.transform.parent == null && !g.keep).ToList())
+        public static void AddScene(string name, Action build) => scenes[name] = build;
+
+        // Queued to the end of the current Step, or done at once outside a Step.
+        public static void LoadScene(string name)
         {
-            Object.DestroyImmediate(g);
+            EngineLoop.nextScene = name;
+            if (!EngineLoop.inStep)
+            {
+                Load();
+            }
         }
-        build();
+
+        internal static void Load()
+        {
+            var build = scenes[EngineLoop.nextScene];
+            EngineLoop.nextScene = null;
+            foreach (var g in EngineLoop.all.Where(g => g.transform.parent == null && !g.keep).ToList())
+            {
+                Object.DestroyImmediate(g);
+            }
+            build();
+        }
     }
 }

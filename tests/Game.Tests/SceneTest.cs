@@ -51,8 +51,6 @@ public abstract class SceneTest : IDisposable
                 rerun.Invoke(null, null);
             }
         }
-        Mediation.RewardVideoReady = true;
-        Mediation.RewardVideoFinishes = true;
         PlayerPrefs.Path = PlayerPrefs.Path;
         Scenes.Start();
         Scenes.Run(0.1f);
