@@ -25,6 +25,7 @@ public class GameLoops : MonoBehaviour
         OnlineDrop.Instance.LoadDrop();
         challengeWeapon.Load();
         challengeWeapon.InitWeaponSlots();
+        GridManager.Instance.OnGetHigherLevelUpdateData += challengeWeapon.Refresh;
         isStarted = true;
     }
 

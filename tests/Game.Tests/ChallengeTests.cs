@@ -1,5 +1,6 @@
 using System.Linq;
 using Doozy.Engine.UI;
+using MergeAirCraft;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -71,13 +72,21 @@ public class ChallengeTests : SceneTest
     [Fact]
     public void OpenSlotsGetTodaysPairAndLockedOnesStayEmpty()
     {
-        NewDay(8);
+        var craft = new Grid(new Content(7, ContentType.AirCraft));
+        PlayerPrefs.SetString("GridsData", JsonTool<Grid>.SerializeToJson(new[] { craft, craft }.ToList()));
+        NewDay(7);
+        Assert.Null(Weapons.LeftSlot.GetWeapon());
+        Scenes.Tap(AirPort.Instance.Seats[0]);
+        Scenes.Drag(AirPort.Instance.Seats[0], AirPort.Instance.Seats[1]);
+        Scenes.Run(1);
         var ui = Select();
         var left = Weapons.LeftSlot.GetWeapon();
         Assert.Contains(left.Id, new[] { 1, 2 });
+        Assert.Equal(left.Id, PlayerPrefs.GetInt("CHALLENGEWEAPONSTATELEFT", 0));
         Assert.Null(Weapons.RightSlot.GetWeapon());
         Assert.Equal((left.ShowName(), "", false, true), (Text(ui, "weapon1name"), Text(ui, "weapon2name"), Shown(ui, "mask1"), Shown(ui, "mask2")));
         Assert.Equal(("Asteroid Belt", "Recommended weapon: Cannon"), (Text(ui, "curPlayingLevelInfo"), Text(ui, "passLevelTips")));
+        Application.Quit();
         Restart();
         Assert.Equal(left.Id, Weapons.LeftSlot.GetWeapon().Id);
         NewDay(15);
