@@ -78,6 +78,7 @@ namespace MergeAirCraft
                         level =  drop_aircraftLv,
                         type = ContentType.ClickedPackage
                     }, 2, true);
+                SaveData.SameDayAdRWdBoxDropTimes--;
             }
 
 

@@ -34,12 +34,12 @@ public class ChallengeTests : SceneTest
     {
         Assert.Equal(1, SaveData.CurrentSpecialLevelRandomSeed);
         Assert.Equal(new[] { 3, 4, 5 }, GameDontDestroy.instance.SpecialLevelsIndex);
-        Player.CurSpecialLevel = 2;
+        (Player.CurSpecialLevel, SaveData.SameDayAdRWdBoxDropTimes) = (2, 0);
         PlayerPrefs.Save();
         Restart();
-        Assert.Equal((1, 2, 5), (SaveData.CurrentSpecialLevelRandomSeed, Player.CurSpecialLevel, DailyChallenge.PlayingSpecialLevelIndex()));
+        Assert.Equal((1, 2, 5, 0), (SaveData.CurrentSpecialLevelRandomSeed, Player.CurSpecialLevel, DailyChallenge.PlayingSpecialLevelIndex(), SaveData.SameDayAdRWdBoxDropTimes));
         NewDay(1);
-        Assert.Equal((0, 0), (SaveData.CurrentSpecialLevelRandomSeed, Player.CurSpecialLevel));
+        Assert.Equal((0, 0, FormulaVariable.instance.SameDayAdRwdBoxDropTimes), (SaveData.CurrentSpecialLevelRandomSeed, Player.CurSpecialLevel, SaveData.SameDayAdRWdBoxDropTimes));
         Assert.Equal(new[] { 0, 1, 2 }, GameDontDestroy.instance.SpecialLevelsIndex);
     }
 

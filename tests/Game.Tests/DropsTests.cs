@@ -51,9 +51,11 @@ public class DropsTests : SceneTest
         Load(maxLevel, 1, 0, 0);
         SaveData.SameDayAdRWdBoxDropTimes = adBoxes;
         Scenes.Run(46, 0.1f);
-        var box = Grids.Find(g => g.M_ContentType == ContentType.ClickedPackage);
-        Assert.Equal(drops, box != null);
-        Assert.True(box == null || box.ContentLevel >= 1 && box.ContentLevel <= 3);
+        Assert.Equal(drops ? 0 : adBoxes, SaveData.SameDayAdRWdBoxDropTimes);
+        Scenes.Run(46, 0.1f);
+        var boxes = Grids.FindAll(g => g.M_ContentType == ContentType.ClickedPackage);
+        Assert.Equal(drops ? 1 : 0, boxes.Count);
+        Assert.All(boxes, box => Assert.InRange(box.ContentLevel, 1, 3));
     }
 
     [Fact]
