@@ -86,6 +86,8 @@ public class GameUI : MonoBehaviour
         if (success && GameDontDestroy.instance.CurrentMode == GameMode.Normal)
         {
             SaveData.PlayerData.CurPlayingLevel++;
+            SaveData.BreakRecordsRewardDropAmount++;
+            SaveData.BreakRecordsRwdLv = AirCraftSet.instance.GetInfo(SaveData.PlayerData.CurPlayerMaxLevel).RewardCraftLevel;
         }
         resultText.text = LocalizationManager.GetTermTranslation(success ? "label_victory" : "label_defeat");
         gameOverPanel.SetActive(true);

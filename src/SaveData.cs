@@ -20,7 +20,11 @@ public static class SaveData
         set => PlayerPrefs.SetInt("BreakRecordsRewardDropAmount", value);
     }
 
-    public static int BreakRecordsRwdLv => PlayerPrefs.GetInt("BreakRecordsRwdLv", 1);
+    public static int BreakRecordsRwdLv
+    {
+        get => PlayerPrefs.GetInt("BreakRecordsRwdLv", 1);
+        set => PlayerPrefs.SetInt("BreakRecordsRwdLv", value);
+    }
 
     public static int ClickAccelerate
     {

@@ -170,20 +170,26 @@ public class GameLevelTests : SceneTest
     [Fact]
     public void WinRaisesLevelAndGoesHome()
     {
+        SaveData.PlayerData.CurPlayerMaxLevel = 6;
         Load(1);
         Hold(0, -6);
         RunUntil(() => UI.gameOverPanel.activeSelf);
         Assert.Equal("Victory", UI.resultText.text);
-        Assert.Equal((2, 1, 1f), (SaveData.PlayerData.CurPlayingLevel, SaveData.CurrentRandomSeed, Time.timeScale));
+        Assert.Equal((2, 1, 1f, 1), (SaveData.PlayerData.CurPlayingLevel, SaveData.CurrentRandomSeed, Time.timeScale, SaveData.BreakRecordsRewardDropAmount));
         Assert.True(Tutorials.IsPassed(Tutorials.tutorial_firstgame));
         UI.OnClickHome();
         Scenes.Run(0.1f);
-        Assert.Equal(2, GridManager.Instance.Grids.Count);
+        Assert.Equal((2, 1), (GridManager.Instance.Grids.Count, SaveData.BreakRecordsRewardDropAmount));
+        Scenes.Tap(AirPort.Instance.Seats[0]);
+        Scenes.Drag(AirPort.Instance.Seats[0], AirPort.Instance.Seats[1]);
+        Scenes.Run(0.1f);
+        Assert.Equal("Package3 AirCraft2", string.Join(" ", GridManager.Instance.Grids.Select(g => $"{g.M_ContentType}{g.ContentLevel}")));
+        Assert.Equal(0, SaveData.BreakRecordsRewardDropAmount);
 
         Load(2, GameMode.Challenge);
         Hold(0, -6);
         RunUntil(() => UI.gameOverPanel.activeSelf);
-        Assert.Equal((2, 1), (SaveData.PlayerData.CurPlayingLevel, SaveData.PlayerData.CurSpecialLevel));
+        Assert.Equal((2, 1, 0), (SaveData.PlayerData.CurPlayingLevel, SaveData.PlayerData.CurSpecialLevel, SaveData.BreakRecordsRewardDropAmount));
     }
 
     [Theory]
@@ -210,6 +216,7 @@ public class GameLevelTests : SceneTest
         Assert.Equal("Defeat", UI.resultText.text);
         Assert.False(PlayerController.Instance.model.activeSelf);
         Assert.True(Context.RecentlyLoseGame);
+        Assert.Equal(0, SaveData.BreakRecordsRewardDropAmount);
     }
 
     [Fact]
