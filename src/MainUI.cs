@@ -293,7 +293,7 @@ public class MainUI : MonoBehaviour
             // Counts the shown number from the previous value to the new one over two seconds;
             // OnComplete snaps it exactly to the target.
             DOTween.To(() => recentBaseSpeed, x => recentBaseSpeed = x, Mathf.Clamp( baseSpeed, 0, float.PositiveInfinity), duration)
-                .OnUpdate(() => { shootSpeed.text = string.Format("{0}<color=yellow><size=25>+{1}</size></color>", Mathf.RoundToInt(recentBaseSpeed), bufferSpeed); })
+                .OnUpdate(() => { shootSpeed.text = string.Format("{0}<color=yellow><size=25>+{1:G7}</size></color>", Mathf.RoundToInt(recentBaseSpeed), bufferSpeed); })
                 .OnComplete(()=> { recentBaseSpeed = baseSpeed; });
         }
         else
@@ -305,7 +305,7 @@ public class MainUI : MonoBehaviour
         if (bufferAtt > 0)
         {
             DOTween.To(() => recentBaseAtt, x => recentBaseAtt = x, Mathf.Clamp( baseAtt, 0, float.PositiveInfinity), duration)
-                .OnUpdate(() => { attack.text = string.Format("{0}<color=yellow><size=25>+{1}</size></color>", Mathf.RoundToInt(recentBaseAtt), bufferAtt); })
+                .OnUpdate(() => { attack.text = string.Format("{0}<color=yellow><size=25>+{1:G7}</size></color>", Mathf.RoundToInt(recentBaseAtt), bufferAtt); })
                 .OnComplete(()=> { recentBaseAtt = baseAtt; });
         }
         else

@@ -45,13 +45,14 @@ public class HomeTests : SceneTest
     [Theory]
     [InlineData(5, 5, false, false, false)]
     [InlineData(6, 6, true, false, false)]
-    [InlineData(8, 6, true, true, false)]
+    [InlineData(10, 6, true, true, false)]
     [InlineData(15, 6, true, true, true)]
     public void LocksOpenAtTheirLevels(int maxLevel, int playingLevel, bool aquarium, bool left, bool right)
     {
         Load(maxLevel, playingLevel);
         Assert.Equal((!aquarium, !left, !right), (Shown("aquariumLock"), Shown("leftSlotlock"), Shown("rightSlotlock")));
         Assert.Equal((aquarium, aquarium, aquarium), (Shown("aquarium"), Shown("newFish"), Label("shootSpeed").Contains("+")));
+        Assert.EndsWith(maxLevel == 10 ? "+38</size></color>" : "", Label("attack"));
         Assert.Equal((playingLevel < 6, playingLevel >= 6), (Shown("challengeLock"), Shown("startChallenge")));
         Assert.Equal(Tutorials.tutorial_speedup, Tutorials.tutorial);
     }
