@@ -105,6 +105,12 @@ public class AirPort : Singleton<AirPort>
 		GridManager.Instance.OnGridChange += ShowCanMergeSeat;
 	}
 
+	private void OnDestroy()
+	{
+		GridManager.Instance.OnGridChange -= Refresh;
+		GridManager.Instance.OnGridChange -= ShowCanMergeSeat;
+	}
+
 	private void IfRayCastOnUI()
 	{
 		PointerEventData data = new PointerEventData(null);

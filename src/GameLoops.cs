@@ -40,6 +40,7 @@ public class GameLoops : MonoBehaviour
     private void OnDestroy()
     {
         SaveData.ExitMergeSceneTimeStamp = TimeValidator.Instance.GetRealTime().ToString();
+        GridManager.Instance.OnGetHigherLevelUpdateData -= challengeWeapon.Refresh;
     }
 
     private void OnApplicationQuit()

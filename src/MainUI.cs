@@ -118,8 +118,7 @@ public class MainUI : MonoBehaviour
         SetCurUsingCraftUI(SaveData.PlayerData.CurUsingAirCraftIndex);
         showLvUpArrow(false);
         SetEarnPercentage();
-        // Both handlers are subscribed on every Start and never removed here, so each scene load
-        // adds another subscriber to these singletons.
+        // These handlers and the two below are removed in OnDestroy.
         BufferManager.Instance.OnBufferChange += SetEarnPercentage;
         MergeAirCraft.GridManager.Instance.OnGridChange += ShowRecycleTips;
         accelerateCountDown.gameObject.SetActive(IfShowCountDown());
@@ -653,11 +652,15 @@ public class MainUI : MonoBehaviour
         }
     }
     /// <summary>
-    /// Counts how many times the home scene was left.
+    /// Counts how many times the home scene was left and drops the handlers Start added.
     /// </summary>
     private void OnDestroy()
     {
         LeaveMergeScene++;
+        BufferManager.Instance.OnBufferChange -= SetEarnPercentage;
+        MergeAirCraft.GridManager.Instance.OnGridChange -= ShowRecycleTips;
+        MergeAirCraft.GridManager.Instance.OnGetHigherLevelRefershUI -= CheckShowAquariumBubbleTips;
+        MergeAirCraft.GridManager.Instance.OnGetHigherLevelRefershUI -= update_WeaponUI_LevelRwdUI;
     }
 
     #endregion

@@ -138,6 +138,8 @@ namespace MergeAirCraft
 
         void Start() => GridManager.Instance.OnCombine += Play;
 
+        void OnDestroy() => GridManager.Instance.OnCombine -= Play;
+
         void Play(int index, int level)
         {
             merge.transform.position = AirPort.Instance.Seats[index].transform.position;
