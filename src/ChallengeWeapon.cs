@@ -50,15 +50,15 @@ public class ChallengeWeapon
 
         right = new Slot();
 
-        var varAppearWeapons = Helper.RandomFromList(AirCraftSet.instance.appearWeapons, slots, random);
+        var appearWeapons = Helper.RandomFromList(AirCraftSet.instance.appearWeapons, slots, random);
         if (SaveData.PlayerData.UnlockedSlots1 == 1 && leftWeaponId <= 0)
         {
-            leftWeaponId = varAppearWeapons[0].Id;
+            leftWeaponId = appearWeapons[0].Id;
             Save();
         }
         if (SaveData.PlayerData.UnlockedSlots2 == 1 && rightWeaponId <= 0)
         {
-            rightWeaponId = varAppearWeapons[1].Id;
+            rightWeaponId = appearWeapons[1].Id;
             Save();
         }
         
@@ -87,21 +87,21 @@ public class ChallengeWeapon
     {
         var random = new Random(SaveData.CurrentSpecialLevelRandomSeed);
 
-        var varAppearWeapons = Helper.RandomFromList(AirCraftSet.instance.appearWeapons, slots, random);
-        var ftp1Weapon = -1;
-        var ftp2Weapon = -1;
+        var appearWeapons = Helper.RandomFromList(AirCraftSet.instance.appearWeapons, slots, random);
+        var leftWeapon = -1;
+        var rightWeapon = -1;
         if (SaveData.PlayerData.UnlockedSlots1 == 1)
         {
-            ftp1Weapon = varAppearWeapons[0].Id;
+            leftWeapon = appearWeapons[0].Id;
         }
 
         if (SaveData.PlayerData.UnlockedSlots2 == 1)
         {
-            ftp2Weapon = varAppearWeapons[1].Id;
+            rightWeapon = appearWeapons[1].Id;
         }
 
-        PlayerPrefs.SetInt(key_left, ftp1Weapon);
-        PlayerPrefs.SetInt(key_right, ftp2Weapon);
+        PlayerPrefs.SetInt(key_left, leftWeapon);
+        PlayerPrefs.SetInt(key_right, rightWeapon);
     }
 
     void applyRigtWeapon(WeaponInfo w)
@@ -131,11 +131,11 @@ public class ChallengeWeapon
         // The shared seeded random moves forward with each reroll, so the order of rerolls within
         // a day can be repeated.
         var index = random.Next(0,except.Count());
-        var ftp2Weapon = except.ElementAt(index);
-        left.Apply(ftp2Weapon);
-        applyLeftWeapon(ftp2Weapon);
-        leftWeaponId = ftp2Weapon.Id;
-        LeftSlotUIRefesh?.Invoke(ftp2Weapon);
+        var newWeapon = except.ElementAt(index);
+        left.Apply(newWeapon);
+        applyLeftWeapon(newWeapon);
+        leftWeaponId = newWeapon.Id;
+        LeftSlotUIRefesh?.Invoke(newWeapon);
         Save();
     }
 
@@ -144,11 +144,11 @@ public class ChallengeWeapon
         var curApply = curAppliedWeapon();
         var except = AirCraftSet.instance.allWeapons.Except(curApply);
         var index = random.Next(0,except.Count());
-        var ftp2Weapon = except.ElementAt(index);
-        right.Apply(ftp2Weapon);
-        applyRigtWeapon(ftp2Weapon);
-        rightWeaponId = ftp2Weapon.Id;
-        rightSlotUIRefesh?.Invoke(ftp2Weapon);
+        var newWeapon = except.ElementAt(index);
+        right.Apply(newWeapon);
+        applyRigtWeapon(newWeapon);
+        rightWeaponId = newWeapon.Id;
+        rightSlotUIRefesh?.Invoke(newWeapon);
         Save();
     }
 

@@ -9,8 +9,8 @@ public class DailyChallenge
     {
         // Clamps to 0 .. amount-1, where the amount comes from a remote setting with a local
         // fallback, so an over-range counter uses the last level of the day.
-        int gdcsi = Mathf.Clamp(SaveData.PlayerData.CurSpecialLevel, 0, RemoteSettingHandler.GetRemoteSettingINT(RemoteSettingHandler.DailySpecailAmount, FormulaVariable.instance.ChallengeDailyLvAmount) - 1);
-        return GameDontDestroy.instance.SpecialLevelsIndex[gdcsi];
+        int dailyLevel = Mathf.Clamp(SaveData.PlayerData.CurSpecialLevel, 0, RemoteSettingHandler.GetRemoteSettingINT(RemoteSettingHandler.DailySpecailAmount, FormulaVariable.instance.ChallengeDailyLvAmount) - 1);
+        return GameDontDestroy.instance.SpecialLevelsIndex[dailyLevel];
     }
 
     public static List<int> GetRandomLevel(System.Random random)
@@ -23,47 +23,45 @@ public class DailyChallenge
     /// Returns the block of stride indices at startIndex * stride, wrapping at the end. For example
     /// total 10, stride 4, start 2: 8, 9, 0, 1.
     /// </summary>
-    public static List<int> GetDailyLevel(int startIndex, int _total, int stride)
+    public static List<int> GetDailyLevel(int startIndex, int total, int stride)
     {
-        List<int> tmpList = Enumerable.Range(0, _total).ToList();
+        List<int> allLevels = Enumerable.Range(0, total).ToList();
 
-        List<int> tmp = new List<int>();
+        List<int> dailyLevels = new List<int>();
 
-        int total = _total;
-        int strideCount = stride;
-        int b_start = startIndex * strideCount;
-        int b_end = b_start + strideCount - total;
+        int b_start = startIndex * stride;
+        int b_end = b_start + stride - total;
         if (b_end > 0)
         {
-            if (b_end < strideCount)
+            if (b_end < stride)
             {
                 for (int i = b_start; i < total; i++)
                 {
-                    tmp.Add(tmpList[i]);
+                    dailyLevels.Add(allLevels[i]);
                 }
 
                 for (int i = 0; i < b_end; i++)
                 {
-                    tmp.Add(tmpList[i]);
+                    dailyLevels.Add(allLevels[i]);
                 }
             }
             else
             {
                 SaveData.CurrentSpecialLevelRandomSeed = 0;
-                for (int i = 0; i < strideCount; i++)
+                for (int i = 0; i < stride; i++)
                 {
-                    tmp.Add(tmpList[i]);
+                    dailyLevels.Add(allLevels[i]);
                 }
             }
         }
         else
         {
-            for (int i = b_start; i < b_start + strideCount; i++)
+            for (int i = b_start; i < b_start + stride; i++)
             {
-                tmp.Add(tmpList[i]);
+                dailyLevels.Add(allLevels[i]);
             }
         }
 
-        return tmp;
+        return dailyLevels;
     }
 }

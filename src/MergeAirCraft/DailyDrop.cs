@@ -10,7 +10,7 @@ namespace MergeAirCraft
     {
         public static DailyDrop Instance;
         static bool enteredGame;
-        float t, t1;
+        float dailyBoxTimer, clickOnlyBoxTimer;
         private void Awake() { Instance = this; }
 
         public void LoadDrop()
@@ -47,19 +47,19 @@ namespace MergeAirCraft
 
         public void Update_DailyDrop(float _t)
         {
-            // Two independent timers: t for the daily box and t1 for the click-only box. Both
+            // Two independent timers, one for the daily box and one for the click-only box. Both
             // reset to 0 rather than subtracting the interval, so overshoot is not carried over.
-            t += _t;
-            t1 += _t;
+            dailyBoxTimer += _t;
+            clickOnlyBoxTimer += _t;
             int interval = RemoteSettingHandler.GetRemoteSettingINT(RemoteSettingHandler.DailyCraftInterval, FormulaVariable.instance.DailyCraftInterval_remoteSetting);
             // Daily boxes start at player max level 3.
             bool dailyDrop = SaveData.PlayerData.CurPlayerMaxLevel >= 3;
             bool ifAdDrop = ifDropAdBox();
             int clickOnlyBoxIntervalDefaultVal = FormulaVariable.instance.clickedBoxSpawnInterval;
             int clickOnlyBoxInterval = RemoteSettingHandler.GetRemoteSettingINT(RemoteSettingHandler.ClickOnlyBoxSpawnInterval, clickOnlyBoxIntervalDefaultVal);
-            if (t > interval && dailyDrop)
+            if (dailyBoxTimer > interval && dailyDrop)
             {
-                t = 0;
+                dailyBoxTimer = 0;
                 int rwdAircraftLv = AirCraftSet.instance.GetInfo(SaveData.PlayerData.CurPlayerMaxLevel).RewardCraftLevel;
                 GridManager.Instance.DropBox(
                     new Content
@@ -68,9 +68,9 @@ namespace MergeAirCraft
                         type = ContentType.Package
                     }, 0);
             }
-            if (t1 > clickOnlyBoxInterval && ifAdDrop)
+            if (clickOnlyBoxTimer > clickOnlyBoxInterval && ifAdDrop)
             {
-                t1 = 0;
+                clickOnlyBoxTimer = 0;
                 int drop_aircraftLv = getAdBoxRwdCraftLevel();
                 GridManager.Instance.DropBox(
                     new Content

@@ -14,7 +14,7 @@ namespace MergeAirCraft
         /// <summary>
         /// Next due time as a DateTime string, persisted through SaveData.GetOnlineDropTimeStamp.
         /// </summary>
-        private string t;
+        private string dueTime;
         int onlineDropInterval;
         [SerializeField] private GameObject OnlineDropRwd_prefab;
         [SerializeField] private Transform parent;
@@ -29,7 +29,7 @@ namespace MergeAirCraft
 
         public void LoadDrop()
         {
-            t = SaveData.GetOnlineDropTimeStamp;
+            dueTime = SaveData.GetOnlineDropTimeStamp;
             // The interval is read once here; a changed remote value applies from the next
             // LoadDrop.
             onlineDropInterval = RemoteSettingHandler.GetRemoteSettingINT(RemoteSettingHandler.DailyDropInterval, FormulaVariable.instance.DailyDropInterval_remoteSetting);
@@ -74,11 +74,11 @@ namespace MergeAirCraft
         {
             // Fires at most once per call. The next due time is now plus the interval, not the old
             // due time plus the interval.
-            if (TimeValidator.Instance.GetRealTime().Ticks - Convert.ToDateTime(t).Ticks > 0 && SaveData.PlayerData.CurPlayerMaxLevel >= FormulaVariable.instance.OnlineDropThreshold)
+            if (TimeValidator.Instance.GetRealTime().Ticks - Convert.ToDateTime(dueTime).Ticks > 0 && SaveData.PlayerData.CurPlayerMaxLevel >= FormulaVariable.instance.OnlineDropThreshold)
             {
-                this.t = TimeValidator.Instance.GetRealTime().AddSeconds(onlineDropInterval).ToString();
+                dueTime = TimeValidator.Instance.GetRealTime().AddSeconds(onlineDropInterval).ToString();
                 GenPackage();
-                SaveData.GetOnlineDropTimeStamp = t.ToString();
+                SaveData.GetOnlineDropTimeStamp = dueTime;
             }
         }
 
