@@ -299,14 +299,14 @@ public class AirPort : Singleton<AirPort>
 
 		for (int i = 0; i < CountsFlyTextOnece && flyTextActions.Count>0; i++)
 		{
-			int tmpIndex = Random.Range(0, flyTextActions.Count);
-			var i1 = flyTextActions[tmpIndex];
-			if (i1 != null)
+			int index = Random.Range(0, flyTextActions.Count);
+			var action = flyTextActions[index];
+			if (action != null)
 			{
 				// A picked action is removed from the list so it can't be drawn twice in the same
 				// round.
-				genFlyText.Enqueue(() => { i1(); });
-				flyTextActions.Remove(i1);
+				genFlyText.Enqueue(action);
+				flyTextActions.Remove(action);
 			}
 		}
 
@@ -347,9 +347,9 @@ public class AirPort : Singleton<AirPort>
 		// Converts the seat position through the UI camera into fly-text container space, so the
 		// text appears over that seat.
 		var worldPosition = transform.TransformPoint(transform.GetChild(index).transform.localPosition);
-		var vec2 = RectTransformUtility.WorldToScreenPoint(uiCamera, worldPosition);
+		var screenPoint = RectTransformUtility.WorldToScreenPoint(uiCamera, worldPosition);
 		var out_pos = Vector2.zero;
-		RectTransformUtility.ScreenPointToLocalPointInRectangle(flyTextContainer, vec2, uiCamera, out out_pos);
+		RectTransformUtility.ScreenPointToLocalPointInRectangle(flyTextContainer, screenPoint, uiCamera, out out_pos);
 		var createdOb = FlyTextContainer.Instance.GenFlyTextObject();
 		createdOb.transform.GetComponent<RectTransform>().localPosition = out_pos;
 
@@ -385,24 +385,24 @@ public class AirPort : Singleton<AirPort>
 
 	private void PopUpUnlock(string title, string message)
 	{
-		var popupp = UIPopup.GetPopup(UnlockNewAirCraftPopUp);
-		if (popupp == null)
+		var popup = UIPopup.GetPopup(UnlockNewAirCraftPopUp);
+		if (popup == null)
 		{
 			return;
 		}
 
-		UnityAction atapterOkCallback = delegate
+		UnityAction okCallback = delegate
 		{
-			if (popupp != null)
+			if (popup != null)
 			{
-				popupp.Hide(false);
+				popup.Hide(false);
 			}
 		};
 
-		popupp.Data.SetButtonsCallbacks(new UnityAction[] {atapterOkCallback});
-		popupp.Data.SetLabelsTexts(new[] {title, message});
+		popup.Data.SetButtonsCallbacks(new UnityAction[] {okCallback});
+		popup.Data.SetLabelsTexts(new[] {title, message});
 
-		popupp.Show(false);
+		popup.Show(false);
 	}
 
 	bool checkIfMouseOverSeat()
@@ -442,16 +442,16 @@ public class AirPort : Singleton<AirPort>
 			return false;
 		}
 
-		bool mouseOverSeat = false;
+		bool mouseOverRecycle = false;
 		Ray ray = uiCamera.ScreenPointToRay(cursorPosition);
 
 		Debug.DrawRay(ray.origin, ray.direction * 1000, Color.red);
 		if (Physics.Raycast(ray.origin, ray.direction, out hit, float.PositiveInfinity, recycle))
 		{
-			mouseOverSeat = true;
+			mouseOverRecycle = true;
 		}
 
-		return mouseOverSeat;
+		return mouseOverRecycle;
 	}
 
 	public void InitAirPort()
@@ -463,8 +463,8 @@ public class AirPort : Singleton<AirPort>
 
 	private void generateAirCrafts()
 	{
-		var girdCount = GridManager.Instance.Grids.Count;
-		for (int i = 0; i < girdCount; i++)
+		var gridCount = GridManager.Instance.Grids.Count;
+		for (int i = 0; i < gridCount; i++)
 		{
 			var newSeat = GenASeat();
 			newSeat.gameObject.name = "seat" + i;
@@ -528,12 +528,12 @@ public class AirPort : Singleton<AirPort>
 		}
 
 		isShowingRing = true;
-		var varSeats = GridManager.Instance.GetSameLevelsIndex(handleLV);
-		foreach (var varSeat in varSeats)
+		var sameLevelSeats = GridManager.Instance.GetSameLevelsIndex(handleLV);
+		foreach (var seatIndex in sameLevelSeats)
 		{
-			if (varSeat != curSeatIndex)
+			if (seatIndex != curSeatIndex)
 			{
-				Seats[varSeat].ShowRing();
+				Seats[seatIndex].ShowRing();
 			}
 		}
 	}
@@ -548,12 +548,12 @@ public class AirPort : Singleton<AirPort>
 		this.curSeatIndex = curSeatIndex;
 
 		isShowingRing = true;
-		var varSeats = GridManager.Instance.GetSameLevelsIndex(handleLV);
-		foreach (var varSeat in varSeats)
+		var sameLevelSeats = GridManager.Instance.GetSameLevelsIndex(handleLV);
+		foreach (var seatIndex in sameLevelSeats)
 		{
-			if (varSeat != curSeatIndex)
+			if (seatIndex != curSeatIndex)
 			{
-				Seats[varSeat].ShowRing();
+				Seats[seatIndex].ShowRing();
 			}
 		}
 	}
@@ -564,8 +564,7 @@ public class AirPort : Singleton<AirPort>
 		{
 			for (var index = 0; index < Seats.Count; index++)
 			{
-				var varSeat = Seats[index];
-				varSeat.HideRing();
+				Seats[index].HideRing();
 			}
 		}
 

@@ -178,9 +178,9 @@ public class MainUI : MonoBehaviour
         leftSlotlock.SetActive(!WeaponSystem.Instance.IfLeftWeaponSlotUnlocked());
         rightSlotlock.SetActive(!WeaponSystem.Instance.IfRightWeaponSlotUnlocked());
 
-        string leftStr = string.Format(LocalizationManager.GetTermTranslation("tips_unlockSlot"), 8);
+        string leftStr = string.Format(LocalizationManager.GetTermTranslation("tips_unlockSlot"), FormulaVariable.instance.LeftWeaponSlotUnlockLv);
 
-        string rightStr = string.Format(LocalizationManager.GetTermTranslation("tips_unlockSlot"), 15);
+        string rightStr = string.Format(LocalizationManager.GetTermTranslation("tips_unlockSlot"), FormulaVariable.instance.RightWeaponSlotUnlockLv);
     }
 
     /// <summary>
@@ -251,8 +251,8 @@ public class MainUI : MonoBehaviour
     public void SetCurUsingCraftUI(int index)
     {
         HouseEntry.sprite = AirCraftSet.instance.data[index].Icon;
-        string location = LocalizationManager.GetTermTranslation(AirCraftSet.instance.data[index].Name);
-        currentUseName.text = string.Format(location + "  <color=#FFA874>Lv.{0}</color>", AirCraftSet.instance.data[index].Level);
+        string craftName = LocalizationManager.GetTermTranslation(AirCraftSet.instance.data[index].Name);
+        currentUseName.text = string.Format(craftName + "  <color=#FFA874>Lv.{0}</color>", AirCraftSet.instance.data[index].Level);
         SaveData.PlayerData.CurUsingAirCraftIndex = index;
         setAttributesText();
         showLvUpArrow(true);
@@ -561,8 +561,7 @@ public class MainUI : MonoBehaviour
         BlockUIClick(false);
         if (unLockPopUps.Count > 0)
         {
-            var temp = unLockPopUps.Dequeue();
-            temp();
+            unLockPopUps.Dequeue().Invoke();
         }
     }
 
@@ -647,8 +646,8 @@ public class MainUI : MonoBehaviour
         {
             newFish.Show();
             FishType type = SaveData.RecentlyUnlockedFish();
-            Sprite fi = BenefitFishSet.instance.GetFish(type).icon;
-            newFish.SetIcon(fi);
+            Sprite icon = BenefitFishSet.instance.GetFish(type).icon;
+            newFish.SetIcon(icon);
         }
     }
     /// <summary>
