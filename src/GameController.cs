@@ -221,7 +221,6 @@ public class GameController : MonoBehaviour
         // The slow-motion ending uses realtime waits so the delays are not stretched. timeScale
         // returns to 1 at the end.
         Time.timeScale = 0.7f;
-        ;
         if (success)
         {
             SaveData.StopDirectlyLoadLv1();

@@ -106,26 +106,22 @@ public class KitController : ScriptableObject
     /// </summary>
     public EnemysKit SelectAroundKitToSpawn(System.Random randomSystem)
     {
-        int _index = 0;
-        _index = randomSystem.Next(0, aroundEnemies.Count);
+        int _index = randomSystem.Next(0, aroundEnemies.Count);
         return aroundEnemies[_index];
     }
     public EnemysKit SelectFillKitToSpawn(System.Random randomSystem)
     {
-        int _index = 0;
-        _index = randomSystem.Next(0, fillEnemies.Count);
+        int _index = randomSystem.Next(0, fillEnemies.Count);
         return fillEnemies[_index];
     }
     public EnemysKit SelectKitToSpawn(System.Random randomSystem)
     {
-        int _index = 0;
-        _index = randomSystem.Next(0, centerEnemies.Count);
+        int _index = randomSystem.Next(0, centerEnemies.Count);
         return centerEnemies[_index];
     }
     public EnemysKit SelectBossKitToSpawn(System.Random randomSystem)
     {
-        int _index = 0;
-        _index = randomSystem.Next(0, bossEnemies.Count);
+        int _index = randomSystem.Next(0, bossEnemies.Count);
         return bossEnemies[_index];
     }
     /// <summary>
