@@ -21,7 +21,8 @@ public static class Helper
     }
 
     /// <summary>
-    /// 1234 gives "1.23K"; then M and B.
+    /// 1234 gives "1.23K"; then M and B. Rounding to 6 places first keeps a whole amount such as
+    /// 2300 (2.3 x 100 = 229.99999999999997) from losing a hundredth before the cut.
     /// </summary>
     public static string GetNumForUI(double num)
     {
@@ -32,7 +33,7 @@ public static class Helper
             num /= 1000;
             unit++;
         }
-        return (System.Math.Floor(num * 100) / 100).ToString("0.##", CultureInfo.InvariantCulture) + units[unit];
+        return (System.Math.Floor(System.Math.Round(num * 100, 6)) / 100).ToString("0.##", CultureInfo.InvariantCulture) + units[unit];
     }
 
     public static Vector2 InsideUnitCircle()

@@ -160,6 +160,9 @@ public class DropsTests : SceneTest
         Scenes.Run(0.5f);
         Assert.InRange(Player.Coins, 500, 505);
         Assert.Null(Popup("Tips"));
+        Player.Coins = 2300;
+        PlayerAssetsUI.Instance.RefreshAsset();
+        Assert.Equal("2.3K", ((Text)Scenes.Get(PlayerAssetsUI.Instance, "coins")).text);
     }
 
     [Fact]
